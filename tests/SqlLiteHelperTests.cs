@@ -33,7 +33,7 @@ namespace AssistGameHelper.Tests
             Assert.True(File.Exists(path));
             Assert.Equal(9, All().Columns.Count);
             DataTable wrong = SqlLiteHelper.GetDataTable("select * from test", "4321");
-            Assert.Equal(0, wrong.Columns.Count);
+            Assert.Empty(wrong.Columns);
             Assert.DoesNotContain("CREATE TABLE", File.ReadAllText(path).ToUpperInvariant());
         }
 
@@ -88,18 +88,11 @@ namespace AssistGameHelper.Tests
         [Fact]
         public void ImageToBytesAndBackKeepsSizeAndPixels()
         {
-            Bitmap bmp = new Bitmap(4, 3);
-            using (Graphics g = Graphics.FromImage(bmp))
-            {
-                g.Clear(Color.Black);
-            }
+            Bitmap bmp = Pictures.Filled(4, 3, Color.Black);
             bmp.SetPixel(1, 2, Color.FromArgb(248, 0, 0));
             bmp.SetPixel(3, 0, Color.FromArgb(0, 128, 248));
             Bitmap back = new Bitmap(SqlLiteHelper.byteArrayToImage(SqlLiteHelper.ImageToBytes(bmp)));
-            Assert.Equal(bmp.Size, back.Size);
-            for (int x = 0; x < 4; x++)
-                for (int y = 0; y < 3; y++)
-                    Assert.Equal(bmp.GetPixel(x, y).ToArgb(), back.GetPixel(x, y).ToArgb());
+            Pictures.AssertSamePixels(bmp, back);
         }
     }
 }
