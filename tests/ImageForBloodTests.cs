@@ -45,7 +45,7 @@ namespace AssistGameHelper.Tests
             digits = ImageHelper.GetColorBitmap(ImageHelper.BWPic(digits), Color.Black);
             string path = Path.Combine(Application.StartupPath, "Data", "AssistData.dat");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            SqlLiteHelper.CreatTable(path, "1234", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "AssistData.sql")));
+            SqlLiteHelper.CreatTable(path, "1234", SqlLiteHelperTests.Schema);
             SqlLiteHelper.ConnSqlLiteDbPath = path;
             for (int d = 0; d < 10; d++)
             {

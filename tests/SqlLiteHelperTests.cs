@@ -10,7 +10,7 @@ namespace AssistGameHelper.Tests
 {
     public class SqlLiteHelperTests
     {
-        static readonly string Schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "AssistData.sql"));
+        internal static readonly string Schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "AssistData.sql"));
 
         // A new database made with the shipped schema, which the helpers then point at.
         static string NewDatabase()
