@@ -3,8 +3,9 @@
  * ConnSqlLiteDbPath. They cover a query returning a DataTable, parameterised insert, update and
  * delete on the test table, conversion between images and bytes, and creation of a new database.
  * ConnSqlLiteDbPath must be set before the data methods are called, while CreatTable takes its own
- * path. Each write method opens its own connection, wraps its single command in a transaction, and
- * on failure rolls back and swallows the error, so the caller never learns whether a row changed.
+ * path. Each write method opens its own connection, wraps its single command in a transaction, on
+ * failure rolls back and rethrows the error, and always disposes the command and closes the
+ * connection, which releases the file.
  */
 using System.Data.SQLite;
 using System.Data;
@@ -35,14 +36,14 @@ namespace AssistGameHelper
             DataTable dataTable = null;
             try
             {
-                // Here the connection is disposed when the using block ends. Errors are swallowed
-                // as in the ImageForBlood copy: null if the failure came before the table was
-                // created.
+                // Here the command and connection are disposed when the using block ends, which
+                // releases the file. Errors are swallowed and give null, so a table always means
+                // the query succeeded.
                 using (SQLiteConnection con = new SQLiteConnection(ConnString))
+                using (SQLiteCommand sqleCommand = new SQLiteCommand())
                 {
                     con.SetPassword(pwd);
                     con.Open();
-                    SQLiteCommand sqleCommand = new SQLiteCommand();
                     sqleCommand.CommandText = sSQL;
                     sqleCommand.Connection = con;
                     SQLiteDataAdapter sqleDataAdapter = new SQLiteDataAdapter(sqleCommand);
@@ -52,7 +53,7 @@ namespace AssistGameHelper
             }
             catch
             {
-
+                dataTable = null;
             }
             return dataTable;
         }
@@ -61,25 +62,28 @@ namespace AssistGameHelper
                                                           object GameData, string Gametype, string GameLoction)
         {
             DbTransaction tran = null;
+            SQLiteConnection con = null;
             try
             {
-                SQLiteConnection con = new SQLiteConnection(ConnString);
+                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
-                SQLiteCommand cmd = new SQLiteCommand(con);
-                // Values are bound as parameters, not pasted into the text, so quotes in them
-                // cannot change the statement. GameData is passed as object, so a byte array can
-                // be bound as well as text.
-                cmd.CommandText = @"insert into test(GameName,GamePlace,DataType,GameNpc,GameData,Gametype,GameLoction) values(@GameName,@GamePlace,@DataType,@GameNpc,@GameData,@Gametype,@GameLoction)";
-                cmd.Parameters.AddWithValue("@GameName", GameName);
-                cmd.Parameters.AddWithValue("@GamePlace", GamePlace);
-                cmd.Parameters.AddWithValue("@DataType", DataType);
-                cmd.Parameters.AddWithValue("@GameNpc", GameNpc);
-                cmd.Parameters.AddWithValue("@GameData", GameData);
-                cmd.Parameters.AddWithValue("@Gametype", Gametype);
-                cmd.Parameters.AddWithValue("@GameLoction", GameLoction);
-                cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = new SQLiteCommand(con))
+                {
+                    // Values are bound as parameters, not pasted into the text, so quotes in them
+                    // cannot change the statement. GameData is passed as object, so a byte array
+                    // can be bound as well as text.
+                    cmd.CommandText = @"insert into test(GameName,GamePlace,DataType,GameNpc,GameData,Gametype,GameLoction) values(@GameName,@GamePlace,@DataType,@GameNpc,@GameData,@Gametype,@GameLoction)";
+                    cmd.Parameters.AddWithValue("@GameName", GameName);
+                    cmd.Parameters.AddWithValue("@GamePlace", GamePlace);
+                    cmd.Parameters.AddWithValue("@DataType", DataType);
+                    cmd.Parameters.AddWithValue("@GameNpc", GameNpc);
+                    cmd.Parameters.AddWithValue("@GameData", GameData);
+                    cmd.Parameters.AddWithValue("@Gametype", Gametype);
+                    cmd.Parameters.AddWithValue("@GameLoction", GameLoction);
+                    cmd.ExecuteNonQuery();
+                }
                 tran.Commit();
             }
             catch
@@ -89,6 +93,14 @@ namespace AssistGameHelper
                 if (tran != null)
                 {
                     tran.Rollback();
+                }
+                throw;
+            }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
                 }
             }
         }
@@ -114,19 +126,22 @@ namespace AssistGameHelper
         public static void Updatadata(string pwd, string text, string url)
         {
             DbTransaction tran = null;
+            SQLiteConnection con = null;
             try
             {
-                SQLiteConnection con = new SQLiteConnection(ConnString);
+                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
-                SQLiteCommand cmd = new SQLiteCommand(con);
-                // Every row whose url matches gets the new text. If no row matches, nothing
-                // changes and no error is raised.
-                cmd.CommandText = @" update test set text=@text where url=@url";
-                cmd.Parameters.AddWithValue("@text", text);
-                cmd.Parameters.AddWithValue("@url", url);
-                cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = new SQLiteCommand(con))
+                {
+                    // Every row whose url matches gets the new text. If no row matches, nothing
+                    // changes and no error is raised.
+                    cmd.CommandText = @" update test set text=@text where url=@url";
+                    cmd.Parameters.AddWithValue("@text", text);
+                    cmd.Parameters.AddWithValue("@url", url);
+                    cmd.ExecuteNonQuery();
+                }
                 tran.Commit();
             }
             catch
@@ -135,28 +150,40 @@ namespace AssistGameHelper
                 {
                     tran.Rollback();
                 }
+                throw;
+            }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
+                }
             }
         }
         public static void delegateData(string pwd, string dateType, string GameNpc, object GameData, string GameType,
             string GameLoction)
         {
             DbTransaction tran = null;
+            SQLiteConnection con = null;
             try
             {
-                SQLiteConnection con = new SQLiteConnection(ConnString);
+                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
-                SQLiteCommand cmd = new SQLiteCommand(con);
-                // A row is removed only when all five of these columns equal the given values.
-                // GameName and GamePlace are not compared, so several rows can be deleted at once.
-                cmd.CommandText = @" delete from test where DataType=@DataType and GameNpc=@GameNpc and GameData=@GameData and GameType=@GameType and GameLoction=@GameLoction";
-                cmd.Parameters.AddWithValue("@DataType",dateType);
-                cmd.Parameters.AddWithValue("@GameNpc", GameNpc);
-                cmd.Parameters.AddWithValue("@GameData", GameData);
-                cmd.Parameters.AddWithValue("@GameType", GameType);
-                cmd.Parameters.AddWithValue("@GameLoction", GameLoction);
-                cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = new SQLiteCommand(con))
+                {
+                    // A row is removed only when all five of these columns equal the given values.
+                    // GameName and GamePlace are not compared, so several rows can be deleted at
+                    // once.
+                    cmd.CommandText = @" delete from test where DataType=@DataType and GameNpc=@GameNpc and GameData=@GameData and GameType=@GameType and GameLoction=@GameLoction";
+                    cmd.Parameters.AddWithValue("@DataType",dateType);
+                    cmd.Parameters.AddWithValue("@GameNpc", GameNpc);
+                    cmd.Parameters.AddWithValue("@GameData", GameData);
+                    cmd.Parameters.AddWithValue("@GameType", GameType);
+                    cmd.Parameters.AddWithValue("@GameLoction", GameLoction);
+                    cmd.ExecuteNonQuery();
+                }
                 tran.Commit();
             }
             catch
@@ -164,6 +191,14 @@ namespace AssistGameHelper
                 if (tran != null)
                 {
                     tran.Rollback();
+                }
+                throw;
+            }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
                 }
             }
         }
@@ -176,9 +211,9 @@ namespace AssistGameHelper
         {
             string dbFileName = path;
             // The file is made first, and the password is set through the connection string
-            // builder so the new database is opened with it. SQL is then run once on it. Unlike
-            // the other methods, exceptions here reach the caller, and ConnSqlLiteDbPath is
-            // neither used nor changed.
+            // builder so the new database is opened with it. SQL is then run once on it, and the
+            // command and connection are released even when it fails. Exceptions reach the
+            // caller, and ConnSqlLiteDbPath is neither used nor changed.
             SQLiteConnection.CreateFile(dbFileName);
             SQLiteConnection sqliteConn = new SQLiteConnection();
             SQLiteConnectionStringBuilder conndb = new SQLiteConnectionStringBuilder();
@@ -191,8 +226,15 @@ namespace AssistGameHelper
                 CommandText = SQL,
                 Connection = sqliteConn
             };
-            command.ExecuteNonQuery();
-            sqliteConn.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                command.Dispose();
+                sqliteConn.Close();
+            }
         }
     }
     

@@ -3,6 +3,9 @@ using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using AssistGameHelper;
 using Xunit;
 
@@ -21,6 +24,16 @@ namespace AssistGameHelper.Tests
             return path;
         }
 
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buffer, int size);
+
+        // How many of this process's file descriptors are open on path.
+        static int OpenHandles(string path)
+        {
+            byte[] buffer = new byte[4096];
+            return Directory.GetFiles("/proc/self/fd").Count(fd => Encoding.UTF8.GetString(buffer, 0, Math.Max(0, readlink(fd, buffer, buffer.Length))) == path);
+        }
+
         static DataTable All()
         {
             return SqlLiteHelper.GetDataTable("select * from test order by rowid", "1234");
@@ -32,17 +45,19 @@ namespace AssistGameHelper.Tests
             string path = NewDatabase();
             Assert.True(File.Exists(path));
             Assert.Equal(9, All().Columns.Count);
-            DataTable wrong = SqlLiteHelper.GetDataTable("select * from test", "4321");
-            Assert.Empty(wrong.Columns);
+            Assert.Null(SqlLiteHelper.GetDataTable("select * from test", "4321"));
+            Assert.Throws<SQLiteException>(() => SqlLiteHelper.CreatTable(path, "1234", "create tabel"));
+            Assert.Equal(0, OpenHandles(path));
             Assert.DoesNotContain("CREATE TABLE", File.ReadAllText(path).ToUpperInvariant());
         }
 
         [Fact]
         public void InsertDataRowsComeBackAndAWrongPasswordChangesNothing()
         {
-            NewDatabase();
+            string path = NewDatabase();
             SqlLiteHelper.InsertData("1234", "1", "0A-0B", "t", "npc", new byte[] { 1, 2 }, "g", "here");
-            SqlLiteHelper.InsertData("0000", "2", "0C", "t", "npc", "data", "g", "here");
+            Assert.Throws<SQLiteException>(() => SqlLiteHelper.InsertData("0000", "2", "0C", "t", "npc", "data", "g", "here"));
+            Assert.Equal(0, OpenHandles(path));
             DataTable table = All();
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal("1", table.Rows[0][0]);
@@ -61,12 +76,16 @@ namespace AssistGameHelper.Tests
                 con.Open();
                 foreach (string url in new[] { "a", "b", "a" })
                 {
-                    SQLiteCommand cmd = new SQLiteCommand("insert into test(url) values(@url)", con);
-                    cmd.Parameters.AddWithValue("@url", url);
-                    cmd.ExecuteNonQuery();
+                    using (SQLiteCommand cmd = new SQLiteCommand("insert into test(url) values(@url)", con))
+                    {
+                        cmd.Parameters.AddWithValue("@url", url);
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             SqlLiteHelper.Updatadata("1234", "new", "a");
+            Assert.Throws<SQLiteException>(() => SqlLiteHelper.Updatadata("0000", "wrong", "b"));
+            Assert.Equal(0, OpenHandles(path));
             DataTable table = All();
             Assert.Equal(new object[] { "new", DBNull.Value, "new" },
                 new[] { table.Rows[0]["text"], table.Rows[1]["text"], table.Rows[2]["text"] });
@@ -75,11 +94,13 @@ namespace AssistGameHelper.Tests
         [Fact]
         public void DelegateDataRemovesRowsWhoseFiveColumnsMatch()
         {
-            NewDatabase();
+            string path = NewDatabase();
             SqlLiteHelper.InsertData("1234", "one", "p1", "t", "npc", "d", "g", "l");
             SqlLiteHelper.InsertData("1234", "two", "p2", "t", "npc", "d", "g", "l");
             SqlLiteHelper.InsertData("1234", "kept", "p3", "t", "npc", "d", "g", "other");
             SqlLiteHelper.delegateData("1234", "t", "npc", "d", "g", "l");
+            Assert.Throws<SQLiteException>(() => SqlLiteHelper.delegateData("0000", "t", "npc", "d", "g", "other"));
+            Assert.Equal(0, OpenHandles(path));
             DataTable table = All();
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal("kept", table.Rows[0]["GameName"]);
