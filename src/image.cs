@@ -143,18 +143,21 @@ namespace AssistGameHelper
         {
             DataTable dataTable = null;
             // Any exception is swallowed. The result is null if the failure came before the table
-            // was created, otherwise it is the table as far as Fill got.
+            // was created, otherwise it is the table as far as Fill got. The command and
+            // connection are disposed when the using block ends.
             try
             {
-                SQLiteConnection con = new SQLiteConnection(ConnString);
-                con.SetPassword(pwd);
-                con.Open();
-                SQLiteCommand sqleCommand = new SQLiteCommand();
-                sqleCommand.CommandText = sSQL;
-                sqleCommand.Connection = con;
-                SQLiteDataAdapter sqleDataAdapter = new SQLiteDataAdapter(sqleCommand);
-                dataTable = new DataTable();
-                sqleDataAdapter.Fill(dataTable);
+                using (SQLiteConnection con = new SQLiteConnection(ConnString))
+                using (SQLiteCommand sqleCommand = new SQLiteCommand())
+                {
+                    con.SetPassword(pwd);
+                    con.Open();
+                    sqleCommand.CommandText = sSQL;
+                    sqleCommand.Connection = con;
+                    SQLiteDataAdapter sqleDataAdapter = new SQLiteDataAdapter(sqleCommand);
+                    dataTable = new DataTable();
+                    sqleDataAdapter.Fill(dataTable);
+                }
             }
             catch
             {
