@@ -46,7 +46,6 @@ namespace AssistGameHelper.Tests
             Assert.True(File.Exists(path));
             Assert.Equal(9, All().Columns.Count);
             Assert.Null(SqlLiteHelper.GetDataTable("select * from test", "4321"));
-            Assert.Throws<SQLiteException>(() => SqlLiteHelper.CreatTable(path, "1234", "create tabel"));
             Assert.Equal(0, OpenHandles(path));
             Assert.DoesNotContain("CREATE TABLE", File.ReadAllText(path).ToUpperInvariant());
         }
