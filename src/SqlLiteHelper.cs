@@ -62,10 +62,9 @@ namespace AssistGameHelper
                                                           object GameData, string Gametype, string GameLoction)
         {
             DbTransaction tran = null;
-            SQLiteConnection con = null;
+            SQLiteConnection con = new SQLiteConnection(ConnString);
             try
             {
-                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
@@ -98,10 +97,7 @@ namespace AssistGameHelper
             }
             finally
             {
-                if (con != null)
-                {
-                    con.Close();
-                }
+                con.Close();
             }
         }
         //构造图片转换函数
@@ -126,10 +122,9 @@ namespace AssistGameHelper
         public static void Updatadata(string pwd, string text, string url)
         {
             DbTransaction tran = null;
-            SQLiteConnection con = null;
+            SQLiteConnection con = new SQLiteConnection(ConnString);
             try
             {
-                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
@@ -154,20 +149,16 @@ namespace AssistGameHelper
             }
             finally
             {
-                if (con != null)
-                {
-                    con.Close();
-                }
+                con.Close();
             }
         }
         public static void delegateData(string pwd, string dateType, string GameNpc, object GameData, string GameType,
             string GameLoction)
         {
             DbTransaction tran = null;
-            SQLiteConnection con = null;
+            SQLiteConnection con = new SQLiteConnection(ConnString);
             try
             {
-                con = new SQLiteConnection(ConnString);
                 con.SetPassword(pwd);
                 con.Open();
                 tran = con.BeginTransaction();
@@ -196,10 +187,7 @@ namespace AssistGameHelper
             }
             finally
             {
-                if (con != null)
-                {
-                    con.Close();
-                }
+                con.Close();
             }
         }
         /// <summary>
