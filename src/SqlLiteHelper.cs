@@ -197,15 +197,14 @@ namespace AssistGameHelper
         /// <param name="pwd">数据库密码</param>
         public static void CreatTable(string path, string pwd,string SQL)
         {
-            string dbFileName = path;
             // The file is made first, and the password is set through the connection string
             // builder so the new database is opened with it. SQL is then run once on it, and the
             // command and connection are released even when it fails. Exceptions reach the
             // caller, and ConnSqlLiteDbPath is neither used nor changed.
-            SQLiteConnection.CreateFile(dbFileName);
+            SQLiteConnection.CreateFile(path);
             SQLiteConnection sqliteConn = new SQLiteConnection();
             SQLiteConnectionStringBuilder conndb = new SQLiteConnectionStringBuilder();
-            conndb.DataSource = dbFileName;
+            conndb.DataSource = path;
             conndb.Password = pwd;
             sqliteConn.ConnectionString = conndb.ToString();
             sqliteConn.Open();
