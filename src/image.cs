@@ -53,8 +53,8 @@ namespace AssistGameHelper
              {
                  return null;
              }
-            int temp = 0;//标记
-            bool temp2 = false;//标记
+            int numberRows = 0;//标记
+            bool rowHasDigit = false;//标记
             for (int i = 0; i < bmp.Height; i++)//逐行
             {
                 for (int j = 0; j < bmp.Width; j++)//逐列读取
@@ -63,30 +63,30 @@ namespace AssistGameHelper
                     // bytes become dash-separated hex text so they can be compared as a string
                     // with the stored samples.
                     byte[] bmpBinary = ImageHelper.ImageToByte(ImageHelper.CutPartOfImage(bmp, new Rectangle(j, i, 6, 9)));//截取局部图片
-                    string ss1 = BitConverter.ToString(bmpBinary);
-                    numberHelper number = list.Find(num => num.bmp == ss1);//图片转文本进行查找比对
+                    string bmpText = BitConverter.ToString(bmpBinary);
+                    numberHelper number = list.Find(num => num.bmp == bmpText);//图片转文本进行查找比对
                     if (number != null)
                     {
                         result += number.number;
                         // Together with the loop's own increment, this moves five columns on, past
                         // the digit just matched.
                         j = j + 4;//进行优化，加速
-                        temp2 = true;
+                        rowHasDigit = true;
                     }
                 }
                 // A row that held any digit ends one number with '/'. On images taller than 20
                 // pixels the next ten rows are also skipped, so the same digits are not read again
                 // from the rows below. The post-increment means the third row with a match ends
                 // the scan.
-                if (temp2)
+                if (rowHasDigit)
                 {
                     result += "/";//数值和数值之间用/分割
                     if (bmp.Height>20)//转换成一行，加速
                     {
                         i = i + 10;
                     }                 
-                    temp2 = false;
-                    if (temp++ == 2)//假定 数据所在行数 保证 2行后跳出
+                    rowHasDigit = false;
+                    if (numberRows++ == 2)//假定 数据所在行数 保证 2行后跳出
                     {
                         break;
                     }
